@@ -581,7 +581,7 @@ namespace ActionCommander
             renderQuad(new Vector4(uSpan, vSpan, uOffset, vOffset), new Vector4(AspectRatio * TargetHeight, TargetHeight, x * m_pixelScale, y * m_pixelScale), texture);
         }
 
-        private void renderQuad(Vector4 source, Vector4 target, Texture2D texture)
+        public void renderQuad(Vector4 source, Vector4 target, Texture2D texture)
         {
             Renderer.Instance.FogOn = false;
 
