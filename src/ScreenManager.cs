@@ -244,7 +244,7 @@ namespace ActionCommander
 				return 0;
 			}
 
-			string digits = number.ToString().PadLeft(minDigits, '0');
+			string digits = number.ToString().PadLeft(System.Math.Max(minDigits, 0), '0');
 			int width = digits.Length * m_digitWidth;
 			if (align == Alignment.Center)
 			{

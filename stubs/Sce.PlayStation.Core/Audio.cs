@@ -145,22 +145,17 @@ namespace Sce.PlayStation.Core.Audio
         public bool Loop { get; set; }
         public float Volume { get; set; }
 
-        internal bool Playing { get; private set; }
-
         public void Play()
         {
             Console.Out.WriteLine("music: " + m_bgm.Name);
-            Playing = true;
         }
 
         public void Stop()
         {
-            Playing = false;
         }
 
         public void Dispose()
         {
-            Playing = false;
         }
     }
 }

@@ -84,6 +84,11 @@ namespace Sce.PlayStation.Core.Environment
             }
         }
 
+        internal static void Add(string line)
+        {
+            s_queue.Enqueue(line);
+        }
+
         // Queues a command that runs action inside CheckEvents when reached; it takes no frame.
         internal static void Add(Action action)
         {
@@ -213,7 +218,7 @@ namespace Sce.PlayStation.Core.Environment
                 case "resume":
                     return repeat(new Snapshot { Resume = true }, 1);
                 default:
-                    return repeat(new Snapshot { Pad = new GamePadData { Buttons = buttons } }, frames);
+                    return press(new Snapshot { Pad = new GamePadData { Buttons = buttons } }, frames);
             }
         }
 
@@ -247,6 +252,16 @@ namespace Sce.PlayStation.Core.Environment
             {
                 yield return snapshot;
             }
+        }
+
+        // Holds the buttons for the frames, then releases them for one frame.
+        private static IEnumerator<Snapshot> press(Snapshot snapshot, int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                yield return snapshot;
+            }
+            yield return Empty;
         }
 
         // Down at the start, then `held` (On or Move) towards the end, then Up at the end on one extra frame.

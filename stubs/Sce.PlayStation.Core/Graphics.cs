@@ -47,9 +47,9 @@ namespace Sce.PlayStation.Core.Graphics
 
         public FrameBuffer Screen { get; }
 
-        internal ShaderProgram ShaderProgram { get; private set; }
-
-        public void SetShaderProgram(ShaderProgram program) => ShaderProgram = program;
+        public void SetShaderProgram(ShaderProgram program)
+        {
+        }
 
         public void SetClearColor(float r, float g, float b, float a)
         {
@@ -134,14 +134,17 @@ namespace Sce.PlayStation.Core.Graphics
         }
 
         internal string Name { get; }
-        internal TextureFilterMode Filter { get; private set; }
-        internal TextureWrapMode Wrap { get; private set; }
 
         public int Width { get; }
         public int Height { get; }
 
-        public void SetFilter(TextureFilterMode mode) => Filter = mode;
-        public void SetWrap(TextureWrapMode mode) => Wrap = mode;
+        public void SetFilter(TextureFilterMode mode)
+        {
+        }
+
+        public void SetWrap(TextureWrapMode mode)
+        {
+        }
 
         public void Dispose()
         {
@@ -154,21 +157,16 @@ namespace Sce.PlayStation.Core.Graphics
 
         public VertexBuffer(int vertexCount, int indexCount, params VertexFormat[] formats)
         {
-            VertexCount = vertexCount;
             IndexCount = indexCount;
-            Formats = formats;
             m_streams = new Array[formats.Length];
         }
 
-        internal int VertexCount { get; }
-        internal VertexFormat[] Formats { get; }
-        internal ushort[] Indices { get; private set; }
-        internal Array GetVertices(int stream) => m_streams[stream];
+        private ushort[] m_indices;
 
         public int IndexCount { get; }
 
         public void SetVertices(int stream, Array vertices) => m_streams[stream] = vertices;
-        public void SetIndices(ushort[] indices) => Indices = indices;
+        public void SetIndices(ushort[] indices) => m_indices = indices;
 
         public void Dispose()
         {
