@@ -224,7 +224,8 @@ namespace ActionCommander
       m_state = State.Cleared;
 
       GlobalDataManager.Instance.GameCompleted = !GlobalDataManager.Instance.advanceLevel();
-      GlobalDataManager.Instance.postScore(GlobalDataManager.Instance.CurrentScore);
+      // A new highscore after the last level shows once the ending and credits have run.
+      m_highscoreOnCompletion = GlobalDataManager.Instance.postScore(GlobalDataManager.Instance.CurrentScore) && GlobalDataManager.Instance.GameCompleted;
       GlobalDataManager.Instance.Save();
     }
 #pragma warning restore 0612
