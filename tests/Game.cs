@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Sce.PlayStation.Core.Environment;
@@ -19,6 +20,18 @@ namespace ActionCommander.Tests
 		/// A first-frame step that acts as the end of the startup logos, so the title comes up at once.
 		/// </summary>
 		public static readonly Action SkipLogos = () => ScreenManager.Instance.Result = ScreenManager.ResultType.Start;
+
+		/// <summary>
+		/// From the title, Start, the world 1 cutscene skipped by a held touch, the eight tutorial
+		/// pages and the level banner, into play on level 1.
+		/// </summary>
+		public static readonly object[] NewGame = { SkipLogos, Button(23), "wait 5", "touch 0.2 0.2 25",
+			Button(44), Button(44), Button(44), Button(44), Button(44), Button(44), Button(44), Button(44), "wait 70" };
+
+		/// <summary>
+		/// From the title with a save, Start and Continue, into play on the saved level.
+		/// </summary>
+		public static readonly object[] ContinueGame = { SkipLogos, Button(23), "wait 2", Button(34), "wait 70" };
 
 		private string m_savedGame;
 
@@ -48,17 +61,7 @@ namespace ActionCommander.Tests
 		public static string Run(params object[] script)
 		{
 			InputScript.Load();
-			foreach (object step in script)
-			{
-				if (step is Action action)
-				{
-					InputScript.Add(action);
-				}
-				else
-				{
-					InputScript.Add((string)step);
-				}
-			}
+			_add(script);
 
 			TextWriter console = Console.Out;
 			StringWriter output = new StringWriter();
@@ -75,6 +78,41 @@ namespace ActionCommander.Tests
 				Console.SetOut(console);
 			}
 			return output.ToString();
+		}
+
+		private static void _add(object[] script)
+		{
+			foreach (object step in script)
+			{
+				if (step is object[] steps)
+				{
+					_add(steps);
+				}
+				else if (step is Action action)
+				{
+					InputScript.Add(action);
+				}
+				else
+				{
+					InputScript.Add((string)step);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A tap on the button whose bottom edge is y UI units up; buttons span the screen's centre.
+		/// </summary>
+		public static string Button(int y)
+		{
+			return "touch 0 " + (0.5f - (y + 4) * 8 / 544.0f).ToString(CultureInfo.InvariantCulture) + " 1";
+		}
+
+		/// <summary>
+		/// A save file at the level, with the other values a new game has.
+		/// </summary>
+		public static void WriteSave(int level, int highscore = 0)
+		{
+			File.WriteAllLines(SaveFile, new string[] { level.ToString(), "0", highscore.ToString(), "1", "0", "True", "True", "5" });
 		}
 
 		/// <summary>
