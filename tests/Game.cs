@@ -22,11 +22,15 @@ namespace ActionCommander.Tests
 		public static readonly Action SkipLogos = () => ScreenManager.Instance.Result = ScreenManager.ResultType.Start;
 
 		/// <summary>
+		/// Continue through the eight tutorial pages.
+		/// </summary>
+		public static readonly object[] Tutorial = { Button(44), Button(44), Button(44), Button(44), Button(44), Button(44), Button(44), Button(44) };
+
+		/// <summary>
 		/// From the title, Start, the world 1 cutscene skipped by a held touch, the eight tutorial
 		/// pages and the level banner, into play on level 1.
 		/// </summary>
-		public static readonly object[] NewGame = { SkipLogos, Button(23), "wait 5", "touch 0.2 0.2 25",
-			Button(44), Button(44), Button(44), Button(44), Button(44), Button(44), Button(44), Button(44), "wait 70" };
+		public static readonly object[] NewGame = { SkipLogos, Button(23), "wait 5", "touch 0.2 0.2 25", Tutorial, "wait 70" };
 
 		/// <summary>
 		/// From the title with a save, Start and Continue, into play on the saved level.
@@ -113,6 +117,14 @@ namespace ActionCommander.Tests
 		public static void WriteSave(int level, int highscore = 0)
 		{
 			File.WriteAllLines(SaveFile, new string[] { level.ToString(), "0", highscore.ToString(), "1", "0", "True", "True", "5" });
+		}
+
+		/// <summary>
+		/// A step of the script that runs code on the game thread.
+		/// </summary>
+		public static Action Do(Action action)
+		{
+			return action;
 		}
 
 		/// <summary>
