@@ -269,5 +269,199 @@ namespace ActionCommander.Tests
 			Assert.True(Player.HasPickup(PickupController.PickupType.KeyRed));
 			Assert.False(closed[1]);
 		}
+	
+		[Fact]
+		public void ClearingALevelTalliesThenContinuesToTheNextAndSaves()
+		{
+			string output = Run(NewGame, "stick 0 -1 0 0 150", "wait 10", Do(() => Assert.IsType<ClearedScreen>(Screen)), "wait 200", Button(3), "wait 70");
+
+			Assert.Contains("AC_Clear_Text_Kills.png", output);
+			Assert.Contains("AC_Clear_Rating.png", output);
+			Assert.Contains("music: MENU_Victory", output);
+			Assert.IsType<GameScreen>(Screen);
+			Assert.Equal(1, GlobalDataManager.Instance.CurrentLevel);
+			Assert.Equal(PlayerController.State.Controllable, Player.CurrentState);
+			Assert.True(GlobalDataManager.Instance.CurrentScore > 0);
+			Assert.Equal("1", File.ReadAllLines(SaveFile)[0]);
+		}
+
+		[Fact]
+		public void DeathEndsInGameOverOrANewHighscoreAndResetsProgress()
+		{
+			WriteSave(3, 1000);
+			string output = Run(ContinueGame, Do(() => Player.receiveDamage(500)), "wait 2");
+
+			Assert.IsType<GameOverScreen>(Screen);
+			Assert.Contains("music: MENU_Game_Over", output);
+			Assert.Equal(new string[] { "0", "0", "1000" }, File.ReadAllLines(SaveFile)[0..3]);
+
+			WriteSave(3, 1000);
+			Run(ContinueGame, Do(() => GlobalDataManager.Instance.LevelScore = 1500), Do(() => Player.receiveDamage(500)), "wait 2",
+				Do(() => Assert.IsType<HighscoreScreen>(Screen)), Button(3), "wait 2");
+
+			Assert.IsType<SplashScreen>(Screen);
+			Assert.Equal(new string[] { "0", "0", "1500" }, File.ReadAllLines(SaveFile)[0..3]);
+		}
+
+		[Fact]
+		public void PauseLowersTheFenceAndOffersSettingsSensitivityContinueAndQuit()
+		{
+			WriteSave(1);
+			PauseFence.State[] fence = new PauseFence.State[2];
+			Run(ContinueGame, "Start", "wait 40", Do(() => fence[0] = PauseFence.Instance.CurrentState),
+				Button(44), Button(24), "wait 2", Do(() => Assert.IsType<SensitivityScreen>(Screen)), Button(3), "wait 2",
+				Do(() => Assert.IsType<PauseScreen>(Screen)), Button(3), "wait 40", Do(() => fence[1] = PauseFence.Instance.CurrentState), "Up 20");
+
+			Assert.Equal(PauseFence.State.Down, fence[0]);
+			Assert.False(GlobalDataManager.Instance.SfxOn);
+			Assert.Equal(PauseFence.State.Up, fence[1]);
+			Assert.IsType<GameScreen>(Screen);
+			Assert.Equal(PlayerController.State.Controllable, Player.CurrentState);
+			Assert.True(Player.Camera.Position2D.Y < 11.0f);
+
+			// A touch at the top centre pauses too; Quit asks first, and No goes back.
+			WriteSave(1);
+			string output = Run(ContinueGame, "touch 0 -0.45 1", "wait 40", Button(13), "wait 2", Button(3), "wait 2",
+				Do(() => Assert.IsType<PauseScreen>(Screen)), Button(13), "wait 2", Button(23), "wait 40");
+
+			Assert.Contains("AC_Text_Sure.png", output);
+			Assert.IsType<SplashScreen>(Screen);
+			Assert.Equal(PauseFence.State.Up, PauseFence.Instance.CurrentState);
+		}
+
+		/// <summary>
+		/// Deals the boss a blow each half second until it falls; a blow while it warps or
+		/// teleports does not land, and the next one does.
+		/// </summary>
+		private static object[] _killBoss()
+		{
+			object[] steps = new object[40];
+			for (int i = 0; i < steps.Length; i += 2)
+			{
+				steps[i] = Do(() =>
+				{
+					EnemyController boss = (EnemyController)EnemyManager.Instance.getGameObjectByIndex(0);
+					if (boss.CurrentState != EnemyController.State.Falling)
+					{
+						boss.receiveDamage(500000, Player);
+					}
+				});
+				steps[i + 1] = "wait 30";
+			}
+			return steps;
+		}
+
+		[Fact]
+		public void BossLevelsShowTheirBannerAndMusicAndEndWithTheBoss()
+		{
+			string[] music = { "MUSIC_Boss_v01", "MUSIC_Boss_v02", "MUSIC_Boss_v01" };
+			for (int world = 0; world < 3; world++)
+			{
+				WriteSave(world * 6 + 5);
+				string output = Run(ContinueGame, _killBoss());
+
+				Assert.Contains("AC_BossStart_Banner.png", output);
+				Assert.Contains("music: " + music[world], output);
+				Assert.IsType<ClearedScreen>(Screen);
+				Assert.Equal(world * 6 + 6, GlobalDataManager.Instance.CurrentLevel);
+			}
+		}
+
+		[Fact]
+		public void FinishingTheLastLevelPlaysTheEndingAndCreditsThenTheHighscore()
+		{
+			WriteSave(23);
+			string output = Run(ContinueGame, _killBoss(), "wait 200", Button(3), "wait 2", "touch 0.2 0.2 10",
+				"wait 150", "touch 0.2 0.2 1", "wait 2", Do(() => Assert.IsType<HighscoreScreen>(Screen)), Button(3), "wait 2");
+
+			Assert.Contains("music: MUSIC_Boss_v02", output);
+			Assert.Contains("AC_CS_5_1.png", output);
+			Assert.Contains("AC_Credits.png", output);
+			Assert.Contains("AC_NewHighScore.png", output);
+			Assert.IsType<SplashScreen>(Screen);
+			Assert.Equal("0", File.ReadAllLines(SaveFile)[0]);
+		}
+
+		[Fact]
+		public void TheSystemLanguagePicksTheLocalisedArt()
+		{
+			string[] languages = { "en_GB.UTF-8", "fr_FR.UTF-8", "it_IT.UTF-8", "de_DE.UTF-8", "es_ES.UTF-8", "ja_JP.UTF-8" };
+			string[] postfixes = { "_EN", "_FR", "_IT", "_GE", "_SP", "_JP" };
+			string lang = System.Environment.GetEnvironmentVariable("LANG");
+			try
+			{
+				for (int i = 0; i < languages.Length; i++)
+				{
+					System.Environment.SetEnvironmentVariable("LANG", languages[i]);
+					string output = Run(SkipLogos, Button(23), "wait 3");
+
+					Assert.Contains("AC_CSTB_1_1_1" + postfixes[i] + ".png", output);
+				}
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("LANG", lang);
+			}
+		}
+
+		[Fact]
+		public void SettingsProgressAndHighscoreSurviveARestart()
+		{
+			Run(SkipLogos, Button(13), "wait 2", Button(34), Button(3), "wait 2", NewGame[1..], "stick 0 -1 0 0 150", "wait 10");
+			int highscore = GlobalDataManager.Instance.Highscore;
+
+			Run(SkipLogos, Button(23), "wait 2");
+
+			Assert.IsType<ContinueScreen>(Screen);
+			Assert.False(GlobalDataManager.Instance.MusicOn);
+			Assert.False(SoundManager.Instance.MusicOn);
+			Assert.Equal(1, GlobalDataManager.Instance.CurrentLevel);
+			Assert.True(highscore > 0);
+			Assert.Equal(highscore, GlobalDataManager.Instance.Highscore);
+		}
+
+		[Fact]
+		public void ResumingDropsTouchesAndTurning()
+		{
+			float[] turned = new float[2];
+			for (int i = 0; i < 2; i++)
+			{
+				int run = i;
+				WriteSave(1);
+				Run(ContinueGame, "drag 0.1 0.2 0.25 0.2 6", run == 1 ? "resume" : "wait 1",
+					Do(() => turned[run] = Player.Camera.Angle), "wait 20", Do(() => turned[run] -= Player.Camera.Angle));
+			}
+
+			// Without the restore event a flick keeps the view turning.
+			Assert.True(turned[0] > 0.05f);
+			Assert.Equal(0.0f, turned[1]);
+		}
+
+		[Fact]
+		public void EffectsFadeWithDistanceAndWallsAndLoopsGoQuietInPause()
+		{
+			SoundManager.SoundSource[] sources = new SoundManager.SoundSource[3];
+			Action play = () =>
+			{
+				// Two and three units up the hall from the spawn, and three units away behind
+				// the hall's west wall.
+				Vector2[] positions = { new Vector2(5.5f, 7.5f), new Vector2(5.5f, 6.5f), new Vector2(2.5f, 9.5f) };
+				for (int i = 0; i < 3; i++)
+				{
+					sources[i] = SoundManager.Instance.playEffect("ENEMY_Melee_Walk_Loop", true, 1.0f);
+					sources[i].PositionalAttenuation = true;
+					sources[i].Position = positions[i];
+				}
+			};
+			float[] paused = new float[3];
+			Run(NewGame, Do(play), "wait 1", Do(() => Assert.True(sources[0].Player.Volume > sources[1].Player.Volume)),
+				Do(() => Assert.Equal(sources[1].Player.Volume * 0.1f, sources[2].Player.Volume, 5)),
+				"Start", "wait 40", Do(() => { for (int i = 0; i < 3; i++) paused[i] = sources[i].Player.Volume; }),
+				Button(3), "wait 40");
+
+			Assert.Equal(new float[3], paused);
+			Assert.True(sources[1].Player.Volume > 0.0f);
+			Assert.True(sources[0].Player.Volume > sources[1].Player.Volume);
+		}
 	}
 }
