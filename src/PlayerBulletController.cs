@@ -11,6 +11,7 @@ namespace ActionCommander
 		private static readonly float m_speed = 10.0f;
 		private static readonly float m_range = 30.0f;
 		private static readonly float m_height = 0.4f;
+		private static readonly float m_overlap = 0.1f;
 
 		private SpriteAnimation m_animation;
 		private Vector2 m_position;
@@ -37,12 +38,16 @@ namespace ActionCommander
 			m_animation.update(deltaTime);
 
 			Vector2 travel = m_velocity * deltaTime;
+			// Foes are tested from a little behind the bullet, so one that walked into it between
+			// two frames is still hit.
+			Vector2 overlap = m_velocity * (m_overlap / m_speed);
 			EnemyController enemy;
-			// Both give the hit as a fraction of this frame's travel; above 1 is not reached yet.
-			float enemyT = MapController.Instance.hitTestEnemies(m_position, travel, out enemy);
+			// Both give the hit as a fraction of the segment tested; above 1 is not reached yet.
+			float enemyT = MapController.Instance.hitTestEnemies(m_position - overlap, travel + overlap, out enemy);
 			float wallT = MapController.Instance.hitTestWalls(m_position, travel, 0.0f);
+			float enemyDistance = enemyT * (travel.Length() + m_overlap) - m_overlap;
 
-			if (enemyT <= 1.0f && enemyT <= wallT)
+			if (enemyT <= 1.0f && enemyDistance <= wallT * travel.Length())
 			{
 				// A foe that takes no damage reports the hit as not landed.
 				if (enemy.receiveDamage(m_hitPoints, m_instigator))

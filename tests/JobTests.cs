@@ -335,7 +335,7 @@ namespace ActionCommander.Tests
 		/// </summary>
 		private static object[] _killBoss()
 		{
-			object[] steps = new object[40];
+			object[] steps = new object[20];
 			for (int i = 0; i < steps.Length; i += 2)
 			{
 				steps[i] = Do(() =>
@@ -346,7 +346,7 @@ namespace ActionCommander.Tests
 						boss.receiveDamage(500000, Player);
 					}
 				});
-				steps[i + 1] = "wait 30";
+				steps[i + 1] = "wait 40";
 			}
 			return steps;
 		}
