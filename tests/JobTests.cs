@@ -390,12 +390,17 @@ namespace ActionCommander.Tests
 			string lang = System.Environment.GetEnvironmentVariable("LANG");
 			try
 			{
+				// Each language opens the cutscene of another world, from a save at the world's
+				// first level.
 				for (int i = 0; i < languages.Length; i++)
 				{
 					System.Environment.SetEnvironmentVariable("LANG", languages[i]);
-					string output = Run(SkipLogos, Button(23), "wait 3");
+					int world = i % 4;
+					WriteSave(world * 6);
+					string output = Run(SkipLogos, Button(23), "wait 2", world > 0 ? Button(34) : "wait 1", "wait 3");
 
-					Assert.Contains("AC_CSTB_1_1_1" + postfixes[i] + ".png", output);
+					Assert.IsType<CutsceneScreen>(Screen);
+					Assert.Contains("AC_CSTB_" + (world + 1) + "_1_1" + postfixes[i] + ".png", output);
 				}
 			}
 			finally
