@@ -219,16 +219,22 @@ namespace ActionCommander.Tests
 			Assert.True(hitPoints < 100);
 			Assert.Contains("White.png", output.Substring(output.IndexOf("AC_HUD_HPBox.png")));
 
-			EnemyController shooter = null;
+			// A shooter's bullets are seen in flight before they hurt.
 			int bullets = 0;
+			object[] watch = new object[60];
+			for (int i = 0; i < watch.Length; i += 2)
+			{
+				watch[i] = "wait 5";
+				watch[i + 1] = Do(() => bullets = System.Math.Max(bullets, EnemyBulletManager.Instance.Count));
+			}
 			Run(NewGame, Do(() =>
 				{
-					shooter = new EnemyControllerType2(new Vector2(5.5f, 4.5f), null);
+					EnemyController shooter = new EnemyControllerType2(new Vector2(5.5f, 4.5f), null);
 					EnemyManager.Instance.register(shooter);
 					shooter.start();
-				}), "wait 150", Do(() => bullets = EnemyBulletManager.Instance.Count), "wait 60");
+				}), watch);
 
-			Assert.True(bullets > 0 || Player.HitPoints < 100);
+			Assert.True(bullets > 0);
 			Assert.True(Player.HitPoints < 100);
 		}
 
