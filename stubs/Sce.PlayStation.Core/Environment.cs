@@ -73,15 +73,12 @@ namespace Sce.PlayStation.Core.Environment
 
         internal static Snapshot Current { get; private set; } = Empty;
 
-        // Test mode: standard input is never read; these lines replace whatever was pending.
-        internal static void Load(params string[] lines)
+        // Test mode: standard input is never read, and what was pending is dropped for the
+        // commands that Add queues next.
+        internal static void Load()
         {
             s_testMode = true;
             reset();
-            foreach (string line in lines)
-            {
-                s_queue.Enqueue(line);
-            }
         }
 
         internal static void Add(string line)
