@@ -44,6 +44,8 @@ namespace ActionCommander
 
 		protected int m_lastFootstepPlayed = -1;
 
+		private bool m_killAwarded = false;
+
 		private readonly string m_footstepSound = "BOSS_01_Walk";
 
 		private readonly string m_turretSound = "BOSS_01_TurretPlace";
@@ -274,10 +276,11 @@ namespace ActionCommander
 
 		protected override void _updateFalling(float deltaTime)
 		{
-			// Points are handed out on every update once the fall animation has finished, not only
-			// the first.
-			if (m_animation.Running == false)
+			// Points are handed out once, on the first update after the fall animation has finished.
+			if (m_animation.Running == false
+				&& m_killAwarded == false)
 			{
+				m_killAwarded = true;
 				for (int i = 0; i < PlayerManager.Instance.Count; ++i)
 				{
 					PlayerController controller = (PlayerController)PlayerManager.Instance.getGameObjectByIndex(i);
@@ -288,6 +291,12 @@ namespace ActionCommander
 
 		public override bool receiveDamage(int hitPoints, PlayerController instigator)
 		{
+			// A falling boss takes no more hits, and the hit is reported as not landed.
+			if (m_state == State.Falling)
+			{
+				return false;
+			}
+
 			m_hitPoints -= hitPoints;
 
 			if (m_hitSoundNames != null

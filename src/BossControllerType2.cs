@@ -28,6 +28,8 @@ namespace ActionCommander
 
 		private int m_stage;
 
+		private bool m_killAwarded = false;
+
 		protected bool m_firstFrame;
 
 		/// <summary>
@@ -271,8 +273,11 @@ namespace ActionCommander
 
 		protected override void _updateFalling(float deltaTime)
 		{
-			if (m_animation.Running == false)
+			// Points are handed out once, on the first update after the fall animation has finished.
+			if (m_animation.Running == false
+				&& m_killAwarded == false)
 			{
+				m_killAwarded = true;
 				for (int i = 0; i < PlayerManager.Instance.Count; ++i)
 				{
 					PlayerController controller = (PlayerController)PlayerManager.Instance.getGameObjectByIndex(i);
@@ -283,6 +288,12 @@ namespace ActionCommander
 
 		public override bool receiveDamage(int hitPoints, PlayerController instigator)
 		{
+			// A falling boss takes no more hits, and the hit is reported as not landed.
+			if (m_state == State.Falling)
+			{
+				return false;
+			}
+
 			m_hitPoints -= hitPoints;
 
 			if (m_hitSoundNames != null

@@ -49,6 +49,8 @@ namespace ActionCommander
 
 		private int m_stage;
 
+		private bool m_killAwarded;
+
 		private bool m_leftFootstepPlayed;
 
 		private bool m_rightFootstepPlayed;
@@ -151,9 +153,10 @@ namespace ActionCommander
 
 		protected override void _updateFalling(float deltaTime)
 		{
-			// Points are awarded on every update once the fall animation has ended, not once.
-			if (!m_animation.Running)
+			// Points are awarded once, on the first update after the fall animation has ended.
+			if (!m_animation.Running && !m_killAwarded)
 			{
+				m_killAwarded = true;
 				int count = PlayerManager.Instance.Count;
 				for (int i = 0; i < count; i++)
 				{
@@ -192,9 +195,9 @@ namespace ActionCommander
 
 		public override bool receiveDamage(int hitPoints, PlayerController instigator)
 		{
-			// While the teleport animation plays the boss takes no damage and the hit is reported
-			// as not landed.
-			if (m_state == State.BossCustomState1)
+			// While the teleport animation plays or the boss falls it takes no damage and the hit
+			// is reported as not landed.
+			if (m_state == State.BossCustomState1 || m_state == State.Falling)
 			{
 				return false;
 			}

@@ -51,6 +51,8 @@ namespace ActionCommander
 
 		private int m_stage;
 
+		private bool m_killAwarded;
+
 		private List<Vector2> m_teleportLocations = new List<Vector2>();
 
 		private List<SpawnOperation> m_pendingSpawns = new List<SpawnOperation>();
@@ -199,8 +201,10 @@ namespace ActionCommander
 
 		protected override void _updateFalling(float deltaTime)
 		{
-			if (!m_animation.Running)
+			// Points are awarded once, on the first update after the fall animation has ended.
+			if (!m_animation.Running && !m_killAwarded)
 			{
+				m_killAwarded = true;
 				int count = PlayerManager.Instance.Count;
 				for (int i = 0; i < count; i++)
 				{
@@ -341,7 +345,7 @@ namespace ActionCommander
 
 		public override bool receiveDamage(int hitPoints, PlayerController instigator)
 		{
-			if (m_state == State.BossCustomState1 || m_state == State.BossCustomState2)
+			if (m_state == State.BossCustomState1 || m_state == State.BossCustomState2 || m_state == State.Falling)
 			{
 				return false;
 			}

@@ -85,6 +85,14 @@ namespace ActionCommander
                 float w = this.W * m_pixelScale;
                 float h = this.H * m_pixelScale;
 
+                // A touch that vanished without an Up was dropped by the safety reset; let go of it
+                // too, so the button can be pressed again.
+                if (touchId >= 0 && m_activeTouchID == -1)
+                {
+                    touchId = -1;
+                    Highlighted = false;
+                }
+
                 // Once a touch is captured, only that touch ID is followed; other fingers cannot
                 // move the highlight or trigger this button.
                 if (touchId >= 0)

@@ -86,8 +86,9 @@ namespace ActionCommander {
 			this.m_crossWasDown = cross;
 			// Touch
 			foreach (TouchData touch in TouchManager.Instance.TouchDataList) {
-				// Any touch in the On state skips, so a held finger skips a slide every frame.
-				if (touch.Status == TouchStatus.On) {
+				// A touch skips when it comes down, so a held finger skips one slide, as a held
+				// button does.
+				if (touch.Status == TouchStatus.Down) {
 					skip = true;
 					break;
 				}

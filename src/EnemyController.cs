@@ -232,12 +232,16 @@ namespace ActionCommander
 		}
 		
 		/// <summary>
-		/// Always returns true. Hits landing while already falling still subtract hit points and
-		/// decrement EnemiesAlive again, so callers should stop sending damage once
-		/// BulletCollisionEnabled is false.
+		/// Returns true for a hit that lands. A hit on a foe already falling, such as a dash that
+		/// ends on it, is ignored and returns false, so a kill is counted once.
 		/// </summary>
 		public virtual bool receiveDamage(int hitPoints, PlayerController instigator)
 		{
+			if (m_state == State.Falling)
+			{
+				return false;
+			}
+
 			m_hitPoints -= hitPoints;
 
 			if (m_hitSoundNames != null && m_hitSoundNames.Length > 0)

@@ -172,6 +172,10 @@ namespace ActionCommander
 				}
 
 				m_timer += deltaTime;
+				if (m_timer >= m_duration + m_fadeOutDuration)
+				{
+					m_opacity = 0f;
+				}
 
 				// check if we stoped fading in
 				if (m_timer >= m_duration && m_renderLevelStartBanner)

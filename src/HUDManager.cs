@@ -255,7 +255,7 @@ namespace ActionCommander
 
             // The weapon is drawn at double size, centred horizontally with its top edge at y = 0,
             // and shows one frame row of the vertically stacked sheet.
-            _renderQuad(new Vector4(w.Width, w.Height / m_weaponInfo.FrameCount, 0, m_weaponFrame * w.Height / m_weaponInfo.FrameCount), new Vector4(w.Width * 2, w.Height * 2 / m_weaponInfo.FrameCount, Renderer.Instance.DisplayWidth >> 1, 0), w);
+            _renderQuad(new Vector4(w.Width, w.Height / m_weaponInfo.FrameCount, 0, m_weaponFrame * w.Height / m_weaponInfo.FrameCount), new Vector4(w.Width * 2, w.Height * 2 / m_weaponInfo.FrameCount, (Renderer.Instance.DisplayWidth - w.Width * 2) >> 1, 0), w);
         }
 
         private void _renderCrosshair()

@@ -425,6 +425,7 @@ namespace ActionCommander
             catch (Exception)
             {
             }
+            fs.Close();
             
             int textureSizeCode = 0;
             int tiles = Math.Max(m_width, m_depth);
@@ -450,7 +451,6 @@ namespace ActionCommander
             }
             m_texture = _buildTileTexture(texture);
             
-            fs.Close(); 
 		}
 
 		public void render() {

@@ -98,6 +98,7 @@ namespace ActionCommander
 					}
 				}
 			}
+			reader.Close();
 		}
 
 		public void update()

@@ -27,10 +27,10 @@ namespace ActionCommander.Tests
 		public static readonly object[] Tutorial = { Button(44), Button(44), Button(44), Button(44), Button(44), Button(44), Button(44), Button(44) };
 
 		/// <summary>
-		/// From the title, Start, the world 1 cutscene skipped by a held touch, the eight tutorial
-		/// pages and the level banner, into play on level 1.
+		/// From the title, Start, the world 1 cutscene's 22 slides skipped by taps, the eight
+		/// tutorial pages and the level banner, into play on level 1.
 		/// </summary>
-		public static readonly object[] NewGame = { SkipLogos, Button(23), "wait 5", "touch 0.2 0.2 25", Tutorial, "wait 70" };
+		public static readonly object[] NewGame = { SkipLogos, Button(23), "wait 5", SkipSlides(22), Tutorial, "wait 70" };
 
 		/// <summary>
 		/// From the title with a save, Start and Continue, into play on the saved level.
@@ -109,6 +109,16 @@ namespace ActionCommander.Tests
 		public static string Button(int y)
 		{
 			return "touch 0 " + (0.5f - (y + 4) * 8 / 544.0f).ToString(CultureInfo.InvariantCulture) + " 1";
+		}
+
+		/// <summary>
+		/// A tap a slide, each skipping one.
+		/// </summary>
+		public static object[] SkipSlides(int slides)
+		{
+			object[] taps = new object[slides];
+			Array.Fill(taps, "touch 0.2 0.2 1");
+			return taps;
 		}
 
 		/// <summary>

@@ -120,6 +120,12 @@ namespace ActionCommander.Tests
 			Assert.IsType<GameScreen>(Screen);
 			Assert.Equal(PlayerController.State.Controllable, Player.CurrentState);
 			Assert.Equal(0, GlobalDataManager.Instance.CurrentLevel);
+
+			// A finger held for several frames skips one slide.
+			output = Run(SkipLogos, Button(23), "wait 5", "touch 0.2 0.2 5", "wait 1");
+
+			Assert.Contains("AC_CSTB_1_1_2", output);
+			Assert.DoesNotContain("AC_CSTB_1_1_3", output);
 		}
 
 		[Fact]
@@ -201,6 +207,9 @@ namespace ActionCommander.Tests
 
 			Assert.True(enemy.Position.Y < 8.0f, "pushed to " + enemy.Position.Y);
 			Assert.Equal(EnemyController.State.Falling, enemy.CurrentState);
+			// A dash that ends on a foe already falling does not count the kill again.
+			Assert.False(enemy.receiveDamage(100, Player));
+			Assert.Equal(1, GlobalDataManager.Instance.LevelKills);
 		}
 
 		[Fact]
@@ -337,7 +346,8 @@ namespace ActionCommander.Tests
 
 		/// <summary>
 		/// Deals the boss a blow each half second until it falls; a blow while it warps or
-		/// teleports does not land, and the next one does.
+		/// teleports does not land, and the next one does. A blow on the falling boss, as from a
+		/// dash that ends on it, does not land either.
 		/// </summary>
 		private static object[] _killBoss()
 		{
@@ -350,6 +360,10 @@ namespace ActionCommander.Tests
 					if (boss.CurrentState != EnemyController.State.Falling)
 					{
 						boss.receiveDamage(500000, Player);
+						if (boss.CurrentState == EnemyController.State.Falling)
+						{
+							Assert.False(boss.receiveDamage(500000, Player));
+						}
 					}
 				});
 				steps[i + 1] = "wait 40";
@@ -377,7 +391,7 @@ namespace ActionCommander.Tests
 		public void FinishingTheLastLevelPlaysTheEndingAndCreditsThenTheHighscore()
 		{
 			WriteSave(23);
-			string output = Run(ContinueGame, _killBoss(), "wait 200", Button(3), "wait 2", "touch 0.2 0.2 10",
+			string output = Run(ContinueGame, _killBoss(), "wait 200", Button(3), "wait 2", SkipSlides(7),
 				"wait 150", "touch 0.2 0.2 1", "wait 2", Do(() => Assert.IsType<HighscoreScreen>(Screen)), Button(3), "wait 2");
 
 			Assert.Contains("music: MUSIC_Boss_v02", output);
