@@ -76,7 +76,7 @@ namespace ActionCommander
     private WeaponManager m_weaponManager;
     private HUDManager m_hudManager;
     private ScreenManager m_screenManager;
-    private GlobalDataManager m_settingsManager;
+    private GlobalDataManager m_globalDataManager;
     private SkyRenderer m_skyRenderer;
     private PauseFence m_pauseFence;
     // -----
@@ -150,7 +150,7 @@ namespace ActionCommander
       m_hudManager = new HUDManager();
       m_buttonManager = new ButtonManager();
       m_screenManager = new ScreenManager();
-      m_settingsManager = new GlobalDataManager();
+      m_globalDataManager = new GlobalDataManager();
       m_skyRenderer = new SkyRenderer();
       m_pauseFence = new PauseFence();
 

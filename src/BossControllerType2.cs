@@ -232,9 +232,9 @@ namespace ActionCommander
 						{
 							// Squared length, compared against squared limits, so no square root
 							// is needed.
-							float distance = (controller.Position - Position).LengthSquared();
-							if (distance < m_eggMaxDistance * m_eggMaxDistance
-								&& distance > m_eggMinDistance * m_eggMinDistance)
+							float squaredDistance = (controller.Position - Position).LengthSquared();
+							if (squaredDistance < m_eggMaxDistance * m_eggMaxDistance
+								&& squaredDistance > m_eggMinDistance * m_eggMinDistance)
 							{
 								toHatch = controller;
 							}

@@ -204,8 +204,8 @@ namespace ActionCommander
 			m_hitPoints -= hitPoints;
 			if (m_hitSoundNames != null && m_hitSoundNames.Length > 0)
 			{
-				int value = RandomManager.Instance.getValue(0, m_hitSoundNames.Length);
-				SoundManager.SoundSource soundSource = SoundManager.Instance.playEffect(m_hitSoundNames[value], false, 1f);
+				int index = RandomManager.Instance.getValue(0, m_hitSoundNames.Length);
+				SoundManager.SoundSource soundSource = SoundManager.Instance.playEffect(m_hitSoundNames[index], false, 1f);
 				soundSource.PositionalAttenuation = true;
 				soundSource.Position = m_position;
 			}

@@ -39,7 +39,7 @@ namespace ActionCommander
 
 		private readonly string m_teleportSound = "BOSS_04_Teleport";
 
-		private readonly string m_hooverSound = "BOSS_04_Hoover_Loop";
+		private readonly string m_hoverSoundName = "BOSS_04_Hoover_Loop";
 
 		private SpriteAnimation m_warpingAnimation;
 
@@ -113,7 +113,7 @@ namespace ActionCommander
 			{
 				// Finished spawns are gathered first and removed after the loop because the list
 				// cannot be changed while it is enumerated.
-				List<SpawnOperation> list = new List<SpawnOperation>();
+				List<SpawnOperation> finishedSpawns = new List<SpawnOperation>();
 				foreach (SpawnOperation pendingSpawn in m_pendingSpawns)
 				{
 					pendingSpawn.m_delay -= deltaTime;
@@ -127,13 +127,13 @@ namespace ActionCommander
 							EnemyManager.Instance.register(enemyController);
 							enemyController.start();
 							SoundManager.Instance.playEffect(m_warpSoundEnemy, false, 1f);
-							list.Add(pendingSpawn);
+							finishedSpawns.Add(pendingSpawn);
 						}
 					}
 				}
-				foreach (SpawnOperation item in list)
+				foreach (SpawnOperation finishedSpawn in finishedSpawns)
 				{
-					m_pendingSpawns.Remove(item);
+					m_pendingSpawns.Remove(finishedSpawn);
 				}
 			}
 			base.update(deltaTime);
@@ -146,7 +146,7 @@ namespace ActionCommander
 			// so only one loop plays.
 			if (m_hoverSound == null)
 			{
-				m_hoverSound = SoundManager.Instance.playEffect(m_hooverSound, true, 1f);
+				m_hoverSound = SoundManager.Instance.playEffect(m_hoverSoundName, true, 1f);
 			}
 		}
 
@@ -169,24 +169,24 @@ namespace ActionCommander
 				_enterState(State.BossCustomState1, m_warpingAnimation);
 				return;
 			}
-			Vector2 vector = m_lastKnownPlayerPosition - m_position;
-			float num = vector.LengthSquared();
+			Vector2 playerDirection = m_lastKnownPlayerPosition - m_position;
+			float squaredDistance = playerDirection.LengthSquared();
 			// Inside 5 units (squared 25) the boss moves directly away from the player; a zero
 			// distance is skipped because Normalize would divide by zero.
-			if (num < m_fleeIfCloserThanDistance * m_fleeIfCloserThanDistance && num > 0f)
+			if (squaredDistance < m_fleeIfCloserThanDistance * m_fleeIfCloserThanDistance && squaredDistance > 0f)
 			{
-				Vector2 vector2 = -vector.Normalize() * m_walkingSpeed * deltaTime;
+				Vector2 velocity = -playerDirection.Normalize() * m_walkingSpeed * deltaTime;
 				if (MapController.Instance == null)
 				{
-					m_position += vector2;
+					m_position += velocity;
 				}
 				else
 				{
-					Vector2 position = m_position;
-					MapController.Instance.processMovement(ref m_position, vector2, m_radius);
+					Vector2 oldPosition = m_position;
+					MapController.Instance.processMovement(ref m_position, velocity, m_radius);
 					// If the map blocked more than about 70% of the step (moved squared < 0.1 of
 					// step squared) while the player is hidden, the boss gives up tracking.
-					if (playerObscured && (m_position - position).LengthSquared() < 0.1f * vector2.LengthSquared())
+					if (playerObscured && (m_position - oldPosition).LengthSquared() < 0.1f * velocity.LengthSquared())
 					{
 						m_trackedPlayerController = null;
 						_enterState(State.Idle, m_idleAnimation);
@@ -250,7 +250,7 @@ namespace ActionCommander
 		/// </summary>
 		private void _spawnEnemiesPosX(float x)
 		{
-			Vector2[] array = new Vector2[5]
+			Vector2[] offsets = new Vector2[5]
 			{
 				new Vector2(x, 0f),
 				new Vector2(x, -1f),
@@ -260,20 +260,19 @@ namespace ActionCommander
 			};
 			// Truncating gives the boss's tile index, which the offsets step from to test
 			// neighbouring tiles.
-			Vector2 vector = new Vector2((float)(int)m_position.X, (float)(int)m_position.Y);
-			Vector2[] array2 = array;
-			foreach (Vector2 vector2 in array2)
+			Vector2 tile = new Vector2((int)m_position.X, (int)m_position.Y);
+			foreach (Vector2 offset in offsets)
 			{
-				if (MapController.Instance.IsFloorTile((int)(vector.X + vector2.X), (int)(vector.Y + vector2.Y)))
+				if (MapController.Instance.IsFloorTile((int)(tile.X + offset.X), (int)(tile.Y + offset.Y)))
 				{
-					_spawnEnemy(m_position + vector2 * m_spawnRadius);
+					_spawnEnemy(m_position + offset * m_spawnRadius);
 				}
 			}
 		}
 
 		private void _spawnEnemiesPosY(float y)
 		{
-			Vector2[] array = new Vector2[5]
+			Vector2[] offsets = new Vector2[5]
 			{
 				new Vector2(0f, y),
 				new Vector2(-1f, y),
@@ -281,13 +280,12 @@ namespace ActionCommander
 				new Vector2(-1f, 0f),
 				new Vector2(1f, 0f)
 			};
-			Vector2 vector = new Vector2((float)(int)m_position.X, (float)(int)m_position.Y);
-			Vector2[] array2 = array;
-			foreach (Vector2 vector2 in array2)
+			Vector2 tile = new Vector2((int)m_position.X, (int)m_position.Y);
+			foreach (Vector2 offset in offsets)
 			{
-				if (MapController.Instance.IsFloorTile((int)(vector.X + vector2.X), (int)(vector.Y + vector2.Y)))
+				if (MapController.Instance.IsFloorTile((int)(tile.X + offset.X), (int)(tile.Y + offset.Y)))
 				{
-					_spawnEnemy(m_position + vector2 * m_spawnRadius);
+					_spawnEnemy(m_position + offset * m_spawnRadius);
 				}
 			}
 		}
@@ -296,12 +294,12 @@ namespace ActionCommander
 		{
 			if (!m_animation.Running)
 			{
-				Vector2 vector = m_lastKnownPlayerPosition - m_position;
+				Vector2 playerDirection = m_lastKnownPlayerPosition - m_position;
 				// The wave goes toward whichever axis the player is further along; ties use the y
 				// axis.
-				if (FMath.Abs(vector.X) > FMath.Abs(vector.Y))
+				if (FMath.Abs(playerDirection.X) > FMath.Abs(playerDirection.Y))
 				{
-					if (vector.X > 0f)
+					if (playerDirection.X > 0f)
 					{
 						_spawnEnemiesPosX(1f);
 					}
@@ -310,7 +308,7 @@ namespace ActionCommander
 						_spawnEnemiesPosX(-1f);
 					}
 				}
-				else if (vector.Y > 0f)
+				else if (playerDirection.Y > 0f)
 				{
 					_spawnEnemiesPosY(1f);
 				}
@@ -331,10 +329,10 @@ namespace ActionCommander
 				// location this loop never ends.
 				while (true)
 				{
-					int value = RandomManager.Instance.getValue(0, m_teleportLocations.Count);
-					if ((m_teleportLocations[value] - Position).LengthSquared() > m_minTeleportDistance * m_minTeleportDistance)
+					int index = RandomManager.Instance.getValue(0, m_teleportLocations.Count);
+					if ((m_teleportLocations[index] - Position).LengthSquared() > m_minTeleportDistance * m_minTeleportDistance)
 					{
-						Position = m_teleportLocations[value];
+						Position = m_teleportLocations[index];
 						_enterState(State.Walking, m_walkingAnimation);
 						SoundManager.Instance.playEffect(m_teleportSound, false, 1f);
 						break;
@@ -360,8 +358,8 @@ namespace ActionCommander
 			m_hitPoints -= hitPoints;
 			if (m_hitSoundNames != null && m_hitSoundNames.Length > 0)
 			{
-				int value = RandomManager.Instance.getValue(0, m_hitSoundNames.Length);
-				SoundManager.SoundSource soundSource = SoundManager.Instance.playEffect(m_hitSoundNames[value], false, 1f);
+				int index = RandomManager.Instance.getValue(0, m_hitSoundNames.Length);
+				SoundManager.SoundSource soundSource = SoundManager.Instance.playEffect(m_hitSoundNames[index], false, 1f);
 				soundSource.PositionalAttenuation = true;
 				soundSource.Position = m_position;
 			}

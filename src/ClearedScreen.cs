@@ -202,26 +202,23 @@ namespace ActionCommander
 			{
 				ScreenManager.Instance.renderSprite (m_killsTexture, ScreenManager.Instance.UIStartX, 45);
 				
-				int e = m_enemyCount;
-				int k = m_kills;
-				
-				// The enemy count is right-aligned at +89. The returned value moves the dash and
-				// the kills 6 units left per unit.
-				int l = ScreenManager.Instance.renderNumber (
-					e, 
+				// The enemy count is right-aligned at +89. The returned digit count moves the dash
+				// and the kills 6 units left per digit.
+				int digits = ScreenManager.Instance.renderNumber (
+					m_enemyCount, 
 					ScreenManager.Instance.UIStartX + 89, 
 					45, 
 					ScreenManager.DigitType.Standard,
 					ScreenManager.Alignment.Right);
 				
 				ScreenManager.Instance.renderNumber (
-					k, 
-					ScreenManager.Instance.UIStartX + 83 - (l * 6), 
+					m_kills, 
+					ScreenManager.Instance.UIStartX + 83 - (digits * 6), 
 					45, 
 					ScreenManager.DigitType.Standard,
 					ScreenManager.Alignment.Right);
 				
-				ScreenManager.Instance.renderSprite (m_dashTexture, ScreenManager.Instance.UIStartX + 84 - (l * 6), 45);
+				ScreenManager.Instance.renderSprite (m_dashTexture, ScreenManager.Instance.UIStartX + 84 - (digits * 6), 45);
 			}
 			
 			if (m_step >= 2)

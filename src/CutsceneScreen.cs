@@ -19,8 +19,8 @@ namespace ActionCommander {
 			// Configure
 			this.m_slideIndex = 0;
 			// Textures
-			int level = GlobalDataManager.Instance.CurrentWorld+(GlobalDataManager.Instance.GameCompleted?1:0);
-			switch (level) {
+			int cutscene = GlobalDataManager.Instance.CurrentWorld+(GlobalDataManager.Instance.GameCompleted?1:0);
+			switch (cutscene) {
 				case 0 : this.m_screens = m_screensCS1; break;
 				case 1 : this.m_screens = m_screensCS2; break;
 				case 2 : this.m_screens = m_screensCS3; break;
@@ -34,7 +34,7 @@ namespace ActionCommander {
 			int textureCount = 1+this.m_screens[length-1, 0];
 			this.m_bgTextures = new Texture2D[textureCount];
 			for (int i = 0; i < textureCount; i++) {
-				String texture = "AC_CS_"+(level+1)+"_"+(i+1);
+				String texture = "AC_CS_"+(cutscene+1)+"_"+(i+1);
 				this.m_bgTextures[i] = new Texture2D("/Application/Resources/Textures/"+texture+".png", false);
 				this.m_bgTextures[i].SetFilter(TextureFilterMode.Nearest);
 			}
@@ -42,15 +42,15 @@ namespace ActionCommander {
 			int index = 1;
 			int priorIndex = -1;
 			for (int i = 0; i < length; i++) {
-				int lang = this.m_screens[i, 0];
+				int background = this.m_screens[i, 0];
 				// Caption files are numbered from 1 within each background, restarting when the
 				// background index changes; for example rows 0,0,1 give _1_1, _1_2, _2_1.
-				if (lang != priorIndex) {
-					priorIndex = lang;
+				if (background != priorIndex) {
+					priorIndex = background;
 					index = 1;
 				} else
 					index++;
-				String texture = "AC_CSTB_"+(level+1)+"_"+(lang+1)+"_"+index;
+				String texture = "AC_CSTB_"+(cutscene+1)+"_"+(background+1)+"_"+index;
 				this.m_tbTextures[i] = new Texture2D("/Application/Resources/Textures/"+LocaleManager.Instance.getStringById(texture)+LocaleManager.Instance.getLocalePostfix()+".png", false);
 				this.m_tbTextures[i].SetFilter(TextureFilterMode.Nearest);
 			}
@@ -58,7 +58,7 @@ namespace ActionCommander {
 			this.m_startWasDown = true;
 			this.m_crossWasDown = true;
 			// Music
-			switch (level) {
+			switch (cutscene) {
 			case 0 : case 1 :		{ SoundManager.Instance.playMusic("MUSIC_Cutscene_v01", true); } break;
 			case 2 : case 3 : case 4 : { SoundManager.Instance.playMusic("MUSIC_Cutscene_v02", true); } break;
 			}

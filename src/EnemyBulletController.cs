@@ -48,25 +48,25 @@ namespace ActionCommander
 				case State.Flying:
 					{
 						m_flyingAnimation.update(deltaTime);
-						Vector3 vector = m_velocity * deltaTime;
+						Vector3 displacement = m_velocity * deltaTime;
 						PlayerController hitPlayer;
 						// Both tests give the hit point as a fraction of this frame's step; values
 						// above 1 mean nothing is reached this frame.
-						float num = MapController.Instance.hitTestPlayers(m_position, vector, out hitPlayer);
-						float num2 = MapController.Instance.hitTestWalls(m_position, vector, m_radius);
-						float num3 = ((num <= num2) ? num : num2);
-						if (num3 <= 1f)
+						float hitPlayerDistance = MapController.Instance.hitTestPlayers(m_position, displacement, out hitPlayer);
+						float hitWallDistance = MapController.Instance.hitTestWalls(m_position, displacement, m_radius);
+						float distance = ((hitPlayerDistance <= hitWallDistance) ? hitPlayerDistance : hitWallDistance);
+						if (distance <= 1f)
 						{
-							m_position += vector * num3;
-							if (vector.LengthSquared() > 0f)
+							m_position += displacement * distance;
+							if (displacement.LengthSquared() > 0f)
 							{
 								// The position is pulled 0.1 units back along the flight path so
 								// the burst is drawn in front of the surface it hit.
-								m_position -= vector.Normalize() * m_explosionOffset;
+								m_position -= displacement.Normalize() * m_explosionOffset;
 							}
 							// Ties go to the player; a player hit removes the bullet at once and
 							// shows no burst.
-							if (num <= num2)
+							if (hitPlayerDistance <= hitWallDistance)
 							{
 								if (hitPlayer != null)
 								{
@@ -89,7 +89,7 @@ namespace ActionCommander
 						}
 						else
 						{
-							m_position += vector;
+							m_position += displacement;
 						}
 						break;
 					}

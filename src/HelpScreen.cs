@@ -89,7 +89,7 @@ namespace ActionCommander {
 
 		private void _configureStage() {
 			// Variables
-			bool right = (this.m_stage%2) == 0;
+			bool left = (this.m_stage%2) == 0;
 			// Array order must match the stage order: left and right textures alternate, starting
 			// with the left move texture at stage 0.
 			Texture2D[] textures = new Texture2D[] {
@@ -105,7 +105,7 @@ namespace ActionCommander {
 			this.m_duration = m_dragDuration;
 			// Configure
 			this.m_texture = textures[this.m_stage];
-			this.m_x = right ? 0 : (ScreenManager.Instance.ScreenWidth-this.m_texture.Width);
+			this.m_x = left ? 0 : (ScreenManager.Instance.ScreenWidth-this.m_texture.Width);
 		}
 
         #region Variables

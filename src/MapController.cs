@@ -870,11 +870,11 @@ namespace ActionCommander
 
 			if (FMath.Abs (dx) > float.Epsilon || FMath.Abs (dz) > float.Epsilon) {
 				for (int i = 0; i < PlayerManager.Instance.Count; i++) {
-					PlayerController enemy = (PlayerController)PlayerManager.Instance.getGameObjectByIndex (i);
+					PlayerController player = (PlayerController)PlayerManager.Instance.getGameObjectByIndex (i);
 
-					if (enemy.IsAlive) {
-						float x1 = enemy.Camera.Position2D.X;
-						float z1 = enemy.Camera.Position2D.Y;
+					if (player.IsAlive) {
+						float x1 = player.Camera.Position2D.X;
+						float z1 = player.Camera.Position2D.Y;
 
 						// d is start minus end, so the negated projection gives the
 						// closest-approach parameter along the travel. Example: start (0,0),
@@ -882,11 +882,11 @@ namespace ActionCommander
 						float t = -((x1 - x0) * dx + (z1 - z0) * dz) / (dx * dx + dz * dz);
 						if (t < tmin && t >= 0 && t <= 1) {
 							Vector2 q = position + travelVector * t;
-							Vector2 dist = q - enemy.Camera.Position2D;
-							float rsq = enemy.Radius * enemy.Radius;
+							Vector2 dist = q - player.Camera.Position2D;
+							float rsq = player.Radius * player.Radius;
 							if (dist.LengthSquared () < rsq) {
 								tmin = t;
-								playerController = enemy;
+								playerController = player;
 							}
 						}
 					}

@@ -859,7 +859,7 @@ namespace ActionCommander
 				{
 					_fire();
 					// important to use cache angle to interpolate back towards it on next touch
-					m_cachedCameraAngle = m_camera.Angle; //important to use cache angle to interpolate back towards it on next touch
+					m_cachedCameraAngle = m_camera.Angle;
 					m_angularVelocity = 0.0f;
 				}
 			}
@@ -920,10 +920,10 @@ namespace ActionCommander
 			{
 				float sensitivity = GlobalDataManager.Instance.SensitivityRatio;
 
-				float minScale = m_minStickScale + sensitivity * (m_maxStickScale - m_minStickScale);
+				float stickScale = m_minStickScale + sensitivity * (m_maxStickScale - m_minStickScale);
 
-				float tmp = FMath.Clamp(m_gamepadData.AnalogRightX, -1.0f, 1.0f) * minScale;
-				float deltaAngle = tmp * -m_angularSensitivity;
+				float scaledStickX = FMath.Clamp(m_gamepadData.AnalogRightX, -1.0f, 1.0f) * stickScale;
+				float deltaAngle = scaledStickX * -m_angularSensitivity;
 				m_camera.Angle += deltaAngle;
 				m_cachedCameraAngle = m_camera.Angle;
 				m_angularVelocity = deltaAngle / deltaTime;

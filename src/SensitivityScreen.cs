@@ -79,11 +79,11 @@ namespace ActionCommander
                 // For example, TouchX 17 with UIStartX 0 gives relX 14 and box 14 / 7 = 2.
                 // Negative relX truncates toward zero, so a touch just left of box 0 still selects
                 // box 0.
-                int cbI = relX / m_checkboxSpacing;
+                int checkboxIndex = relX / m_checkboxSpacing;
 
-                if (cbI >= 0 && cbI < GlobalDataManager.m_sensitivityCount)
+                if (checkboxIndex >= 0 && checkboxIndex < GlobalDataManager.m_sensitivityCount)
                 {
-                    GlobalDataManager.Instance.Sensitivity = cbI;
+                    GlobalDataManager.Instance.Sensitivity = checkboxIndex;
                 }
             }
             else

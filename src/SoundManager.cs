@@ -144,11 +144,11 @@ namespace ActionCommander
 						// volume 0; at falloff 0.5 the volume is (10^0.5 - 1) / 9, about 0.24.
 						volume = (FMath.Pow(exponent, 1 - falloff) - 1) / (exponent - 1);
 						
-						PlayerController player1 = (PlayerController)PlayerManager.Instance.getGameObjectByIndex(0);
+						PlayerController firstPlayer = (PlayerController)PlayerManager.Instance.getGameObjectByIndex(0);
 
-						if (player1 != null)
+						if (firstPlayer != null)
 						{
-							Vector2 targetDirection = player1.Camera.Position2D - source.Position;
+							Vector2 targetDirection = firstPlayer.Camera.Position2D - source.Position;
 							
 							// The wall test only runs within the maximum falloff distance, where
 							// the sound is not already silent.
