@@ -581,12 +581,12 @@ namespace ActionCommander
                 vSpan = texture.Height;
             }
 
-            var TargetHeight = vSpan * m_pixelScale;
+            var targetHeight = vSpan * m_pixelScale;
             // The width follows the texture aspect so the sprite is not stretched when its height
             // is scaled to pixels.
-            var AspectRatio = (float)uSpan / vSpan;
+            var aspectRatio = (float)uSpan / vSpan;
 
-            renderQuad(new Vector4(uSpan, vSpan, uOffset, vOffset), new Vector4(AspectRatio * TargetHeight, TargetHeight, x * m_pixelScale, y * m_pixelScale), texture);
+            renderQuad(new Vector4(uSpan, vSpan, uOffset, vOffset), new Vector4(aspectRatio * targetHeight, targetHeight, x * m_pixelScale, y * m_pixelScale), texture);
         }
 
         public void renderQuad(Vector4 source, Vector4 target, Texture2D texture)

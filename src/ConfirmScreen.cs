@@ -25,9 +25,6 @@ namespace ActionCommander
             // The buttons texture is taken as two rows for each button type, so one button's
             // height is the total divided by twice the button count.
             int height = ScreenManager.Instance.ButtonsTexture.Height / (ButtonManager.Instance.ButtonCount * 2);
-            // Computed but not used; it would be the screen height minus one title row, one button
-            // and 3 pixels.
-            int offsetHeight = ScreenManager.Instance.ScreenHeight - (ScreenManager.Instance.TitlesTexture.Height / ScreenManager.Instance.TitleCount) - height - 3;
 
             // Load Texture
             m_areYouSureTexture = new Sce.PlayStation.Core.Graphics.Texture2D("/Application/Resources/Textures/" + LocaleManager.Instance.getStringById(m_areYouSureTextureName) + ".png", false);

@@ -26,10 +26,10 @@ namespace ActionCommander
             // hatch.
             if (!m_hatching)
             {
-                // The random value picks index 0 or 1 of this array, which assumes getValue's
-                // upper bound is exclusive.
+                // The random value picks an index of this array, which assumes getValue's upper
+                // bound is exclusive.
                 var sfx = new string[] { "ENEMY_Egg_Hatch01", "ENEMY_Egg_Hatch01" };
-                var source = SoundManager.Instance.playEffect(sfx[RandomManager.Instance.getValue(0, 2)], false, 1.0f);
+                var source = SoundManager.Instance.playEffect(sfx[RandomManager.Instance.getValue(0, sfx.Length)], false, 1.0f);
                 source.PositionalAttenuation = true;
                 source.Position = base.Position;
                 source.Volume = 0.25f;

@@ -416,7 +416,7 @@ namespace ActionCommander
                 // Player exit
                 int exitPointX = reader.ReadByte();
                 int exitPointY = reader.ReadByte();
-                m_exitPoint = new Vector2((float)exitPointX + 0.5f, (float)exitPointY + 0.5f);
+                m_exitPoint = new Vector2(exitPointX + 0.5f, exitPointY + 0.5f);
                 // The exit spawn must come after the exit point is read; it is placed at the cell
                 // centre like other objects.
                 _spawnObject(ObjectType.PropGlowExit, exitPointX, exitPointY);
@@ -541,7 +541,7 @@ namespace ActionCommander
 
 			// South walls
 			wallID = _getWallTileId (x, z + 1);
-			if (_getWallTileId (x, z + 1) >> 8 != 0 && ray.Direction.Y > float.Epsilon && skipWallID != wallID) {
+			if (wallID >> 8 != 0 && ray.Direction.Y > float.Epsilon && skipWallID != wallID) {
                 _evaluateWallIntersection (ray, new Vector2 (x, z + 1 - thickness), new Vector2 (x + 1, z + 1 - thickness), wallID, new Vector2 (0, -1), rayCastInfoList);
 			}
 
@@ -644,7 +644,7 @@ namespace ActionCommander
         private bool _testRayWithLineSegment(Ray2 ray, Vector2 p1, Vector2 p2, List<RayCastInfo> result)
         {
             float s;
-            float t = _calculateRayWithLineSegmentIntersection(ray, new Vector2(p1.X, p1.Y), new Vector2(p2.X, p2.Y), out s);
+            float t = _calculateRayWithLineSegmentIntersection(ray, p1, p2, out s);
             if (!float.IsNaN(t) && !float.IsInfinity(t) && t >= 0 && t <= 1 && s >= 0 && s <= 1)
             {
                 RayCastInfo rci = new RayCastInfo();
@@ -856,9 +856,6 @@ namespace ActionCommander
 			float tmin = Single.MaxValue;
 			playerController = null;
 
-			Vector2 n = travelVector;
-			n.Normalize ();
-
 			float x0 = position.X;
 			float z0 = position.Y;
 
@@ -908,9 +905,6 @@ namespace ActionCommander
 		{
 			float tmin = Single.MaxValue;
 			enemyController = null;
-
-			Vector2 n = travelVector;
-			n.Normalize();
 
 			float x0 = position.X;
 			float z0 = position.Y;
@@ -1033,9 +1027,9 @@ namespace ActionCommander
 
             // Build wall mesh
             int tilesInTextureX = 16;
-            float du = 1.0f / (float)tilesInTextureX;
+            float du = 1.0f / tilesInTextureX;
             int tilesInTextureY = 16;
-            float dv = 1.0f / (float)tilesInTextureY;
+            float dv = 1.0f / tilesInTextureY;
             for (int z = 0; z < Depth + 1; z++) {
                 for (int x = 0; x < Width + 1; x++) {
 
@@ -1216,11 +1210,8 @@ namespace ActionCommander
                 }
             }
 
-			int vcount = vertices.Count;
-			int icount = indices.Count;
-
 			// Indices are ushort, so a layer past 65535 vertices would wrap its indices.
-			vertexBuffer = new VertexBuffer(vcount, icount, VertexFormat.Float3, VertexFormat.Float2);
+			vertexBuffer = new VertexBuffer(vertices.Count, indices.Count, VertexFormat.Float3, VertexFormat.Float2);
 			if (vertices.Count > 0) {
 				vertexBuffer.SetVertices (0, vertices.ToArray ());
 			}

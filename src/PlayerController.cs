@@ -193,7 +193,7 @@ namespace ActionCommander
 			{
 				WeaponInfo currentWeapon = WeaponManager.Instance.getWeaponByIndex(GlobalDataManager.Instance.CurrentWeaponLevel);
 				return (float)GlobalDataManager.Instance.CurrentWeaponLevelBlibs
-						/ (float)currentWeapon.BlibsToNextLevel;
+						/ currentWeapon.BlibsToNextLevel;
 			}
 		}
 
@@ -535,7 +535,7 @@ namespace ActionCommander
 			}
 			else
 			{
-				killRatio = FMath.Clamp((float)killCount /(float)totalKillCount, 0.0f, 1.0f);
+				killRatio = FMath.Clamp((float)killCount / totalKillCount, 0.0f, 1.0f);
 			}
 			// Rating is 0 to 3 stars; e.g. 5 of 8 kills gives (int)(3 * 0.625) = 1.
 			GlobalDataManager.Instance.CurrentRating = (int)(3.0f * killRatio);
